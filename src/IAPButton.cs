@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no behaviour of its own.
+/// </summary>
+public class IAPButton : MonoBehaviour 
+{
+	
+}

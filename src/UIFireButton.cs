@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UIFireButton : MonoBehaviour
+{
+    public void OnPress( bool isDown )
+    {
+        Game.state.currentState.HandleFirePress( isDown );
+    }
+}
