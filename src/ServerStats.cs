@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using Facebook.Unity;
 
 public class ServerStats : MonoBehaviour
 {
@@ -51,6 +52,10 @@ public class ServerStats : MonoBehaviour
 
     public void UpdateSocialPlatform()
     {
+        if( FB.IsLoggedIn )
+        {
+            _facebookId = AccessToken.CurrentAccessToken.UserId;
+        }
     }
 
     public IEnumerator UpdateUserId()

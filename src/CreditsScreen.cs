@@ -1,0 +1,5 @@
+using UnityEngine;
+
+// The front end's credits screen; holds no behaviour of its own.
+public class CreditsScreen : MonoBehaviour {
+}

@@ -1,0 +1,109 @@
+// Stand-in for Unity's Time, Application, PlayerPrefs, Resources, Debug, Input and script attributes.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		internal static double now, unscaled;
+		internal static float dt, udt;
+		internal static int frames;
+		internal static bool inFixed;
+		public static float timeScale = 1f, fixedDeltaTime = 0.02f;
+		public static float deltaTime => inFixed ? fixedDeltaTime : dt;
+		public static float unscaledDeltaTime => udt;
+		public static float time => (float)now;
+		public static float unscaledTime => (float)unscaled;
+		public static float realtimeSinceStartup => (float)unscaled;
+		public static int frameCount => frames;
+	}
+
+	public static class Application
+	{
+		static string Temp(string n) => Path.Combine(Path.GetTempPath(), "unity-stand-in", n);
+		public static bool isPlaying => true;
+		public static int targetFrameRate;
+		public static string dataPath = Temp("Data"), persistentDataPath = Temp("Persistent");
+		public static string loadedLevelName { get; internal set; } = "";
+		public static void LoadLevel(string name) => Engine.pending = name;
+		public static void OpenURL(string url) => Engine.log("OpenURL " + url);
+	}
+
+	public static class PlayerPrefs
+	{
+		internal static Dictionary<string, string> cache;
+		static string File_ => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+		static Dictionary<string, string> D => cache ??= File.Exists(File_) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(File_)) : new Dictionary<string, string>();
+		static void Set(string key, string v) { D[key] = v; Save(); }
+		static string Get(string key, char type) => D.TryGetValue(key, out var v) && v[0] == type ? v.Substring(1) : null;
+		public static void Save() { Directory.CreateDirectory(Application.persistentDataPath); File.WriteAllText(File_, JsonSerializer.Serialize(D)); }
+		public static void SetInt(string key, int value) => Set(key, "i" + value.ToString(CultureInfo.InvariantCulture));
+		public static void SetFloat(string key, float value) => Set(key, "f" + value.ToString(CultureInfo.InvariantCulture));
+		public static void SetString(string key, string value) => Set(key, "s" + value);
+		public static int GetInt(string key, int defaultValue = 0) => Get(key, 'i') is string v ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
+		public static float GetFloat(string key, float defaultValue = 0f) => Get(key, 'f') is string v ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
+		public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
+		public static bool HasKey(string key) => D.ContainsKey(key);
+		public static void DeleteAll() { D.Clear(); Save(); }
+	}
+
+	public class TextAsset : Object
+	{
+		public string text { get; internal set; }
+	}
+
+	public static class Resources
+	{
+		public static Object Load(string path)
+		{
+			string f = Path.Combine(AppContext.BaseDirectory, "Resources", path), dir = Path.GetDirectoryName(f);
+			var hits = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(f) + ".*") : new string[0];
+			return hits.Length == 0 ? null : new TextAsset { name = Path.GetFileName(f), text = File.ReadAllText(hits[0]) };
+		}
+		public static T Load<T>(string path) where T : Object => Load(path) as T;
+	}
+
+	public static class Debug
+	{
+		public static void Log(object message) => Engine.log(message + "");
+		public static void LogWarning(object message) => Engine.log("Warning: " + message);
+		public static void LogError(object message) => Engine.log("Error: " + message);
+		public static void Break() { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
+	}
+
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public struct Touch
+	{
+		public Vector2 position, deltaPosition;
+		public int fingerId;
+		public TouchPhase phase;
+	}
+	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32 }
+
+	public static class Input
+	{
+		static Touch[] touchList = new Touch[0];
+		static HashSet<KeyCode> next = new HashSet<KeyCode>();
+		internal static HashSet<KeyCode> down = new HashSet<KeyCode>();
+		public static Vector3 mousePosition { get; set; }
+		public static bool touchSupported { get; set; }
+		public static Touch[] touches => (Touch[])touchList.Clone();
+		public static int touchCount => touchList.Length;
+		public static Touch GetTouch(int index) => touchList[index];
+		public static void SetTouches(params Touch[] touches) => touchList = touches;
+		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
+		public static void PressKey(KeyCode key) => next.Add(key);
+		internal static void NextFrame() { (down, next) = (next, down); next.Clear(); }
+		internal static void Reset() { touchList = new Touch[0]; next.Clear(); down.Clear(); mousePosition = Vector3.zero; touchSupported = false; }
+	}
+
+	public class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
+	public class ExecuteInEditMode : Attribute { }
+	public class SerializeField : Attribute { }
+	public class HideInInspector : Attribute { }
+}
