@@ -120,6 +120,13 @@ public static partial class Host
 		foreach (GameObject r in Engine.roots)
 			foreach (UILabel l in r.GetComponentsInChildren<UILabel>().Where(l => l.text != ""))
 				_out.AppendLine("label " + PathOf(l.transform) + " \"" + l.text.Replace("\n", "\\n") + "\"");
+		AudioSource music = Game.sounds.GetComponent<AudioSource>();
+		_out.AppendLine("music " + (music.isPlaying ? music.clip.name : "-") + (Facebook.Unity.FB.isAppActivated ? ", facebook app activated" : ""));
+		if (Game.hud.fe.gameObject.activeInHierarchy)
+			foreach (MapMission m in Game.hud.fe._mapPanel.mapMissions)
+				_out.AppendLine("map " + m.name + (m._lockIcon.gameObject.activeSelf ? " lock icon" : "") + (m._completion.activeSelf ? " complete, stars " + m._stars.Count(x => x.gameObject.activeSelf) : ""));
+		LevelComplete lc = Game.hud.levelComplete.GetComponent<LevelComplete>();
+		if (lc.gameObject.activeInHierarchy) _out.AppendLine("level complete, stars " + lc._stars.Count(x => x.gameObject.activeSelf));
 		Stats s = Game.stats;
 		_out.AppendLine(string.Format("pending AMMO {0} KILLS {1} KEY {2} LEVEL {3}", s.GetPendingInventory(InventoryType.AMMO),
 			s.GetPendingInventory(InventoryType.KILLS), s.GetPendingInventory(InventoryType.KEY), s.GetInventory(InventoryType.LEVEL)));
@@ -127,6 +134,8 @@ public static partial class Host
 		if (main != null)
 			_out.AppendLine("main " + main.name + " " + V(main.position) + (main.chopper != null ? string.Format(Inv, " fuel {0:0.00}", main.chopper.currentFuelPct)
 				: main.health != null ? string.Format(Inv, " health {0:0.##}/{1:0.##}", main.health._currentHealth, main.health._initialHealth) : ""));
+		UIProgressBar meter = Game.hud.inGameHUD._damageHud;
+		if (meter.gameObject.activeInHierarchy) _out.AppendLine(string.Format(Inv, "meter {0:0.00}", meter.value));
 		foreach (Entity e in Game.entities.entities)
 		{
 			Vector3 q = Camera.main != null ? ScreenPos(e.position) : Vector3.zero;

@@ -156,11 +156,11 @@ public static partial class Host
 		Gameplay_Driving gp = Level<Gameplay_Driving>("DRIVING", out GameObject r);
 		Entity car = gp._mainEntity = Ent("Car", r, Vector3.zero, 0, new Vector3(1.8f, 1, 3.6f));
 		GameObject c = car.gameObject;
-		c.Add<Rigidbody>();
+		c.Add<Rigidbody>(b => b.angularDrag = 3);
 		c.Add<Health>(h => h._initialHealth = 100);
 		c.Add<Car>(k =>
 		{
-			k._maxSpeed = 8; k._damageRange = new Vector2(0, 40);
+			k._maxSpeed = 8; k._damageRange = new Vector2(0, 60);
 			k._engineLoopClip = Clip("Engine", 2); k._engineShutdown = Clip("EngineOff");
 			k._tireScreechClips = Clips("Screech"); k._crashSfx = Clips("Crash"); k._killSfx = Clips("Splat");
 			string[] n = { "FL", "FR", "BL", "BR" };

@@ -85,9 +85,13 @@ public class Locomotion : Module
 		}
 	}
 
+	// The animation's speed; the agent's own speed is set through SetDest.
 	public void SetSpeed( float speed )
 	{
-		_navMeshAgent.speed = speed;
+		if( _animator != null )
+		{
+			_animator.SetFloat( "Speed", speed );
+		}
 	}
 
 	// True when within dist of the destination, or when there is none left (reached or stopped).

@@ -188,7 +188,8 @@ namespace UnityEngine
 		static readonly HttpClient Http = new HttpClient();
 		readonly Task _task;
 		public string text = "", error;
-		public bool isDone => _task.IsCompleted;
+		// A yield on it holds the frame until the reply is in (at most 10 s), so runs do not hang on the wall clock.
+		public bool isDone => _task.Wait(10000);
 
 		public WWW(string url, WWWForm form)
 		{

@@ -59,11 +59,23 @@ namespace UnityEngine
 			return g;
 		}
 
+		// The game's scripts keep only what Unity serializes (public or [SerializeField] fields of serializable types);
+		// their other fields keep the values the new instance was built with. Engine and plug-in objects copy every field.
 		static void CopyFields(object s, object d, Dictionary<object, object> map)
 		{
+			bool script = s.GetType().Assembly.GetName().Name == "Assembly-CSharp";
 			for (var t = s.GetType(); t != null; t = t.BaseType)
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsDefined(typeof(NonSerializedAttribute))) f.SetValue(d, Copy(f.GetValue(s), map));
+					if (!f.IsDefined(typeof(NonSerializedAttribute)) && (!script || (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serializable(f.FieldType)))
+						f.SetValue(d, Copy(f.GetValue(s), map));
+		}
+
+		static bool Serializable(Type t)
+		{
+			if (t.IsArray) return Serializable(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
+			return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.Assembly == typeof(Object).Assembly
+				|| t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(t);
 		}
 
 		static object Copy(object v, Dictionary<object, object> map)
