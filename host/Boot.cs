@@ -65,7 +65,8 @@ public static partial class Host
 	{
 		GameObject g = Go(n, p), icon = Go("Icon", g);
 		Sprite(icon, "Arrow");
-		return g.Add<UITurnButton>(b => { b._dir = dir; b._iconObj = icon; b._boxCollider = g.Add<BoxCollider>(); });
+		// Touches reach UI objects by path, so the button's collider stays out of the levels' physics.
+		return g.Add<UITurnButton>(b => { b._dir = dir; b._iconObj = icon; b._boxCollider = g.Add<BoxCollider>(c => c.enabled = false); });
 	}
 
 	static void BuildBoot()
@@ -88,8 +89,7 @@ public static partial class Host
 			s._sfx = Enum.GetNames(typeof(SFX)).Select(n => Clip(n)).ToList();
 		});
 
-		// The HUD sits far from the levels so its colliders never meet their rays.
-		GameObject h = Go("HUD", null, new Vector3(0, 5000, 0));
+		GameObject h = Go("HUD");
 		HUD hud = game._hud = h.Add<HUD>();
 		hud.uiRoot = h.Add<UIRoot>();
 		hud.hudCamera = Go("Camera", h).Add<Camera>(c => { c.orthographic = true; c.orthographicSize = 360; });

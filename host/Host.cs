@@ -1,8 +1,6 @@
 // The start: builds the boot scene, registers the levels and turns typed commands into input and frames.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -24,6 +22,7 @@ public static partial class Host
 		Application.dataPath = dataDir ?? defData;
 		Application.persistentDataPath = dataDir ?? defPersistent;
 		// What a new process starts with.
+		typeof(Game).GetField("_game", All).SetValue(null, null);
 		typeof(Stats).GetField("_persistentStats", All).SetValue(null, null);
 		typeof(ServerStats).GetField("_userId", All).SetValue(null, -1);
 		Facebook.Unity.FB.IsInitialized = false;
@@ -83,8 +82,9 @@ public static partial class Host
 				Send(go, a[2], a.Skip(3).ToArray()); Engine.Frame(); return true;
 			case "key" when a.Length == 2 && Enum.TryParse(a[1], true, out KeyCode k):
 				Input.PressKey(k); Engine.Frame(); return true;
-			case "show" when a.Length == 1:
-				Show(); return true;
+			case "show":
+				if (go != null) ShowObject(go); else Show();
+				return true;
 		}
 		return false;
 	}
@@ -92,26 +92,36 @@ public static partial class Host
 	// Calls METHOD on the object's scripts as a button's wiring would; text arguments are converted to the parameters.
 	static void Send(GameObject go, string name, string[] args)
 	{
-		foreach (Component comp in go.GetComponents<Component>())
+		foreach (object comp in go.GetComponents<Component>().Prepend<object>(go))
 			foreach (MethodInfo m in comp.GetType().GetMethods(All))
 			{
 				ParameterInfo[] ps = m.GetParameters();
 				if (m.Name != name || ps.Length < args.Length || ps.Skip(args.Length).Any(q => !q.IsOptional)) continue;
 				object r = m.Invoke(m.IsStatic ? null : comp, ps.Select((q, i) => i < args.Length ? Arg(args[i], q.ParameterType) : q.DefaultValue).ToArray());
-				if (m.ReturnType != typeof(void)) _out.AppendLine(name + " = " + r);
+				if (m.ReturnType != typeof(void)) _out.AppendLine(name + " = " + Fmt(r));
 				return;
 			}
+		// No such method: a field or property of that name takes the one argument.
+		foreach (Component comp in go.GetComponents<Component>())
+		{
+			FieldInfo f = comp.GetType().GetField(name, All);
+			PropertyInfo p = comp.GetType().GetProperty(name, All);
+			if (args.Length != 1 || f == null && (p == null || !p.CanWrite)) continue;
+			if (f != null) f.SetValue(comp, Arg(args[0], f.FieldType)); else p.SetValue(comp, Arg(args[0], p.PropertyType));
+			return;
+		}
 		_out.AppendLine("no method " + name + " on " + PathOf(go.transform));
 	}
 
 	static object Arg(string s, Type t)
 	{
-		float[] f = s.Split(',').Select(v => float.Parse(v, Inv)).ToArray();
+		float[] f = t == typeof(Vector2) || t == typeof(Vector3) ? s.Split(',').Select(v => float.Parse(v, Inv)).ToArray() : null;
 		if (t == typeof(Vector2)) return new Vector2(f[0], f[1]);
 		if (t == typeof(Vector3)) return new Vector3(f[0], f[1], f[2]);
 		return t.IsEnum ? Enum.Parse(t, s, true) : Convert.ChangeType(s, t, Inv);
 	}
 
+	static string V(Vector2 v) => string.Format(Inv, "({0:0.0}, {1:0.0})", v.x, v.y);
 	static string V(Vector3 v) => string.Format(Inv, "({0:0.0}, {1:0.0}, {2:0.0})", v.x, v.y, v.z);
 
 	static void Show()
@@ -120,27 +130,61 @@ public static partial class Host
 		foreach (GameObject r in Engine.roots)
 			foreach (UILabel l in r.GetComponentsInChildren<UILabel>().Where(l => l.text != ""))
 				_out.AppendLine("label " + PathOf(l.transform) + " \"" + l.text.Replace("\n", "\\n") + "\"");
+		Transform fe = Game.hud.fe.transform;
+		_out.AppendLine("hud " + string.Join(" ", Game.hud.GetComponentsInChildren<Transform>().Where(t => t.parent == Game.hud.transform || t.parent == fe).Select(t => t.parent == fe ? "FE/" + t.name : t.name)));
 		AudioSource music = Game.sounds.GetComponent<AudioSource>();
 		_out.AppendLine("music " + (music.isPlaying ? music.clip.name : "-") + (Facebook.Unity.FB.isAppActivated ? ", facebook app activated" : ""));
-		if (Game.hud.fe.gameObject.activeInHierarchy)
+		if (Game.hud.fe._mapPanel.gameObject.activeInHierarchy)
 			foreach (MapMission m in Game.hud.fe._mapPanel.mapMissions)
 				_out.AppendLine("map " + m.name + (m._lockIcon.gameObject.activeSelf ? " lock icon" : "") + (m._completion.activeSelf ? " complete, stars " + m._stars.Count(x => x.gameObject.activeSelf) : ""));
 		LevelComplete lc = Game.hud.levelComplete.GetComponent<LevelComplete>();
 		if (lc.gameObject.activeInHierarchy) _out.AppendLine("level complete, stars " + lc._stars.Count(x => x.gameObject.activeSelf));
 		Stats s = Game.stats;
-		_out.AppendLine(string.Format("pending AMMO {0} KILLS {1} KEY {2} LEVEL {3}", s.GetPendingInventory(InventoryType.AMMO),
-			s.GetPendingInventory(InventoryType.KILLS), s.GetPendingInventory(InventoryType.KEY), s.GetInventory(InventoryType.LEVEL)));
-		Entity main = Game.gameplay != null ? Game.gameplay._mainEntity : null;
+		_out.AppendLine(string.Format("pending AMMO {0} KILLS {1} KEY {2}; saved LEVEL {3} AMMO {4} COIN {5} HIGH_SCORE {6}; run level {7} best {8}{9}",
+			s.GetPendingInventory(InventoryType.AMMO), s.GetPendingInventory(InventoryType.KILLS), s.GetPendingInventory(InventoryType.KEY), s.GetInventory(InventoryType.LEVEL),
+			s.GetInventory(InventoryType.AMMO), s.GetInventory(InventoryType.COIN), s.GetInventory(InventoryType.HIGH_SCORE), s.level, s.bestScore, s._useServer ? "; server user " + ServerStats.userId : ""));
+		Gameplay gp = Game.gameplay;
+		if (gp == null) return;
+		Entity main = gp._mainEntity;
 		if (main != null)
 			_out.AppendLine("main " + main.name + " " + V(main.position) + (main.chopper != null ? string.Format(Inv, " fuel {0:0.00}", main.chopper.currentFuelPct)
 				: main.health != null ? string.Format(Inv, " health {0:0.##}/{1:0.##}", main.health._currentHealth, main.health._initialHealth) : ""));
 		UIProgressBar meter = Game.hud.inGameHUD._damageHud;
 		if (meter.gameObject.activeInHierarchy) _out.AppendLine(string.Format(Inv, "meter {0:0.00}", meter.value));
+		if (Game.cam != null) _out.AppendLine("camera pivot " + V(Game.cam.target.position) + " camera " + V(Game.cam.transform.position));
+		LineRenderer shot = gp._bulletPath._lineRenderer;
+		if (shot.GetPosition(1) != Vector3.zero) _out.AppendLine("last shot " + V(shot.GetPosition(1)) + " to " + V(shot.GetPosition(0)) + (shot.enabled ? " (showing)" : ""));
 		foreach (Entity e in Game.entities.entities)
 		{
 			Vector3 q = Camera.main != null ? ScreenPos(e.position) : Vector3.zero;
-			string sp = Camera.main != null ? string.Format(Inv, " screen {0:0} {1:0}", q.x, q.y) : "";
-			_out.AppendLine("entity " + e.name + " " + (e.ai != null ? e.ai._aiType + " " + (e.ai.currentAI != null ? e.ai.currentAI.GetType().Name : "-") : "- -") + " " + V(e.position) + sp);
+			InteractionIcon icon = e.GetComponentInChildren<InteractionIcon>();
+			Vector3 iq = icon != null && Camera.main != null ? ScreenPos(icon.transform.position) : Vector3.zero;
+			HostageAI h = e.hostage != null ? e.hostage.hostageAI : null;
+			Entity target = h != null ? h.targetEnt : e.ai != null && e.ai.currentAI is VillainAI va ? va.targetEnt : null;
+			_out.AppendLine("entity " + e.name + " " + (e.ai != null ? e.ai._aiType + " " + (e.ai.currentAI != null ? e.ai.currentAI.GetType().Name : "-") : "- -") + " " + V(e.position)
+				+ (Camera.main != null ? string.Format(Inv, " screen {0:0} {1:0}", q.x, q.y) : "") + (icon != null ? string.Format(Inv, " icon {0:0} {1:0}", iq.x, iq.y) : "") + (target != null ? " after " + target.name : "")
+				+ (h != null && h.deliveredToTrigger != null ? " delivered" : "") + (e.locomotion != null && e.locomotion.isDead ? " dead" : ""));
+		}
+	}
+
+	static bool Simple(Type t) => t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Color) || typeof(UnityEngine.Object).IsAssignableFrom(t);
+
+	static string Fmt(object v) => v is float f ? f.ToString("0.###", Inv) : v is Vector3 w ? V(w) : v is Vector2 u ? V(u)
+		: v is Component c ? (c ? PathOf(c.transform) : "null") : v is UnityEngine.Object o ? (o ? o.name : "null") : v + "";
+
+	// One object: where it is and the simple public fields and properties of its scripts.
+	static void ShowObject(GameObject g)
+	{
+		Transform t = g.transform;
+		_out.AppendLine(PathOf(t) + (g.activeInHierarchy ? " active" : " inactive") + " pos " + V(t.position) + " local " + V(t.localPosition) + " euler " + V(t.eulerAngles) + " scale " + V(t.localScale)
+			+ (t.childCount > 0 ? " children " + string.Join(" ", Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).name + (t.GetChild(i).gameObject.activeSelf ? "" : "(off)"))) : ""));
+		foreach (Component c in g.GetComponents<Component>().Where(c => !(c is Transform)))
+		{
+			Type ct = c.GetType();
+			var vals = ct.GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => Simple(f.FieldType)).Select(f => f.Name + "=" + Fmt(f.GetValue(c)))
+				.Concat(ct.GetProperties(BindingFlags.Instance | BindingFlags.Public).Where(p => p.GetIndexParameters().Length == 0 && Simple(p.PropertyType) && !new[] { typeof(UnityEngine.Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform) }.Contains(p.DeclaringType))
+				.Select(p => p.Name + "=" + Fmt(p.GetValue(c))));
+			_out.AppendLine("  " + ct.Name + (c is Behaviour b && !b.enabled ? " (disabled)" : "") + " " + string.Join(", ", vals));
 		}
 	}
 }

@@ -156,11 +156,12 @@ public static partial class Host
 		Gameplay_Driving gp = Level<Gameplay_Driving>("DRIVING", out GameObject r);
 		Entity car = gp._mainEntity = Ent("Car", r, Vector3.zero, 0, new Vector3(1.8f, 1, 3.6f));
 		GameObject c = car.gameObject;
-		c.Add<Rigidbody>(b => b.angularDrag = 3);
+		// Nothing stops the car at a wall, so two crashes at full speed wreck it.
+		c.Add<Rigidbody>(b => { b.angularDrag = 3; b.drag = 0.5f; });
 		c.Add<Health>(h => h._initialHealth = 100);
 		c.Add<Car>(k =>
 		{
-			k._maxSpeed = 8; k._damageRange = new Vector2(0, 60);
+			k._maxSpeed = 8; k._rotateForce = 150; k._damageRange = new Vector2(0, 60);
 			k._engineLoopClip = Clip("Engine", 2); k._engineShutdown = Clip("EngineOff");
 			k._tireScreechClips = Clips("Screech"); k._crashSfx = Clips("Crash"); k._killSfx = Clips("Splat");
 			string[] n = { "FL", "FR", "BL", "BR" };
@@ -214,13 +215,19 @@ public static partial class Host
 	{
 		Gameplay_Infinte gp = Level<Gameplay_Infinte>("INFINITE", out GameObject r);
 		gp._transitionTime = 2;
+		// Gameplay_Infinte does not follow the hero: the camera sees from his start to the gate.
+		Transform cam = gp._camController.transform;
+		cam.parent.localPosition = new Vector3(0, 0, -2);
+		cam.localPosition = new Vector3(0, 14, -10);
+		cam.LookAt(cam.parent);
 		gp._mainEntity = MakeHero(r, new Vector3(0, 0, -10), 5);
 		GameObject lay = gp._defaultLayoutObj = Go("Layout", r), crate = Go("Crate");
 		Solid(crate, Vector3.one);
+		// The first layout holds no zombies, the next ones one more each.
 		lay.Add<ZombieLayout>(l =>
 		{
 			l._zombiePrefabs.Add(ZombiePrefab()); l._obstaclePrefabs.Add(Engine.Prefab(crate));
-			l._areaSize = new Vector3(4, 0, 12); l._numObstacles = 1; l._baseZombies = 1; l._zombiesPerLevel = 1;
+			l._areaSize = new Vector3(8, 0, 12); l._numObstacles = 1; l._baseZombies = 0; l._zombiesPerLevel = 1;
 		});
 		GameObject gate = Go("Gate", lay, new Vector3(0, 0, 9));
 		Solid(gate, new Vector3(8, 3, 1), true);

@@ -41,7 +41,7 @@ namespace UnityEngine
 		public void Resume() { isStopped = false; }
 		static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0, v.z);
 
-		void OnDisable() { velocity = Vector3.zero; }
+		void OnDisable() { velocity = Vector3.zero; hasPath = false; }
 
 		void Update()
 		{
