@@ -18,7 +18,7 @@ public class Tank : Module
 
 	protected override void CustomStart()
 	{
-		entity.locomotion.SetSpeed( _speed );
+		entity.locomotion.navMeshAgent.speed = _speed;
 		entity.health.OnDie += OnDie;
 		entity.health.UpdateProgressBar( Game.hud.inGameHUD._damageHud, true );
 	}

@@ -25,7 +25,7 @@ public class UIGameOver : MonoBehaviour
 
         if( _text.text == textKey )
         {
-            _text.text = "DEFAULT_FAILED";
+            _text.text = LocalizationUtil.GetString( "DEFAULT_FAILED" );
         }
     }
 }

@@ -61,7 +61,7 @@ public class UILevelIntro : MonoBehaviour
 
         if( _text.text == textKey )
         {
-            _text.text = "DEFAULT_FAILED";
+            _text.text = LocalizationUtil.GetString( "DEFAULT_FAILED" );
         }
     }
 }
