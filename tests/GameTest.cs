@@ -36,6 +36,20 @@ public abstract class GameTest : IDisposable
 		return Do(FormattableString.Invariant($"tap {s.x:0.#} {s.y:0.#}"));
 	}
 
+	// Runs frames until cond holds, for at most the given seconds; says whether it held.
+	protected bool Until(Func<bool> cond, float seconds)
+	{
+		for (int i = 0; i < seconds * 60 && !cond(); i++) Host.Command("wait 0.017");
+		return cond();
+	}
+
+	// Starts the program again on a saved profile (the ints the game keeps in PlayerPrefs).
+	protected void Profile(params (string key, int value)[] prefs)
+	{
+		foreach (var p in prefs) PlayerPrefs.SetInt(p.key, p.value);
+		output = Host.Start(dataDir);
+	}
+
 	// Plays from the map into the mission at index idx, through its intro.
 	protected void Play(int idx)
 	{
