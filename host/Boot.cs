@@ -106,7 +106,7 @@ public static partial class Host
 		mm._lockIcon = Sprite(m0, "Lock");
 		mm._titleBG = Sprite(m0, "TitleBG");
 		mm._completion = Go("Completion", m0);
-		for (int i = 0; i < 3; i++) mm._stars.Add(Sprite(mm._completion, "Star" + i));
+		for (int i = 0; i < 5; i++) mm._stars.Add(Sprite(mm._completion, "Star" + i));
 		panel._missions = Missions.Select(m => new MissionInfo { name = m.name, desiredBullets = m.bullets, desiredKills = m.kills, desiredHealth = m.health }).ToList();
 		hud.fe._settingScreen = Off(Go("Settings", fe)).Add<SettingScreen>(s => s._settingButton = Go("SettingsButton", fe));
 		hud.fe._creditsScreen = Off(Go("Credits", fe)).Add<CreditsScreen>();
@@ -140,7 +140,7 @@ public static partial class Host
 		Fade(lc, 0, 1);
 		lc.Add<LevelComplete>(l =>
 		{
-			for (int i = 0; i < 3; i++) l._stars.Add(Sprite(lc, "Star" + i));
+			for (int i = 0; i < 5; i++) l._stars.Add(Sprite(lc, "Star" + i));
 			l._missionText = Label(lc, "MissionText");
 			l._killsTitle = Label(lc, "KillsTitle", "Kills");
 			l._killsStat = Label(lc, "KillsStat");

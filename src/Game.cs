@@ -77,6 +77,8 @@ public class Game : MonoBehaviour {
 		state.SetState(GameStateID.GameState_FE);
 		sounds.PlayFEMusic();
 		isRestart = false;
+		// Pause and level complete stop time; the front end runs on it again.
+		Time.timeScale = 1.0f;
 	}
 	
 	public static bool IsPosOnCamera(Vector3 pos, float tolerance = 0f) {

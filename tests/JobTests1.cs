@@ -41,7 +41,7 @@ public class JobTests1 : GameTest
 		Assert.IsType<GameState_FE>(Game.state.currentState);
 		Assert.Equal("Downtown", Text(Map + "0/Title"));
 		Assert.True(Active(Map + "0/Completion"));
-		Assert.Equal(2, Enumerable.Range(0, 3).Count(i => Active(Map + "0/Completion/Star" + i)));
+		Assert.Equal(3, Enumerable.Range(0, 5).Count(i => Active(Map + "0/Completion/Star" + i)));
 		Assert.Equal("Hold Out", Text(Map + "1/Title"));
 		Assert.False(Active(Map + "1/Lock") || Active(Map + "1/Completion"));
 		Assert.Equal("LOCKED", Text(Map + "2/Title"));
@@ -205,7 +205,7 @@ public class JobTests1 : GameTest
 		Do("wait 5");
 		Assert.Equal("The rescue team made it.", Text("HUD/LevelComplete/MissionText"));
 		Assert.Equal(("0", "Ammo left", "2"), (Text("HUD/LevelComplete/KillsStat"), Text("HUD/LevelComplete/BulletsTitle"), Text("HUD/LevelComplete/BulletsStat")));
-		Assert.Equal(3, Enumerable.Range(0, 3).Count(i => Active("HUD/LevelComplete/Star" + i)));
+		Assert.Equal(5, Enumerable.Range(0, 5).Count(i => Active("HUD/LevelComplete/Star" + i)));
 		Assert.True(Active("HUD/LevelComplete/BestStamp") && Text("HUD/LevelComplete/BestStamp") == "New best!");
 		Assert.True(Active("HUD/LevelComplete/Next") && !Active("HUD/LevelComplete/ToMap") && Active("HUD/LevelComplete/Rate"));
 		Assert.Contains("OpenURL market://", Do("send HUD/LevelComplete OnRatePressed"));

@@ -145,6 +145,7 @@ public class JobTests2 : GameTest
 		Do("send HUD/ConfirmPopup OnConfirm", "wait 1");
 		Assert.IsType<GameState_FE>(Game.state.currentState);
 		Assert.True(Active("HUD/FE/MapPanel"));
+		Assert.Equal(1, Time.timeScale);
 	}
 
 	[Fact]

@@ -49,9 +49,9 @@ public class RuleTests : GameTest
 		s.SaveStatsLocally(true);
 		output = Host.Start(dataDir);
 		string show = Do("show");
-		Assert.Contains("map Mission0 complete, stars 3\n", show);
-		Assert.Contains("map Mission1 complete, stars 1\n", show);
-		Assert.Contains("map Mission2 complete, stars 2\n", show);
+		Assert.Contains("map Mission0 complete, stars 5\n", show);
+		Assert.Contains("map Mission1 complete, stars 2\n", show);
+		Assert.Contains("map Mission2 complete, stars 3\n", show);
 		Assert.Contains("map Mission3 complete, stars 1\n", show);
 		Assert.Contains("map Mission4\n", show);
 		Assert.Contains("map Mission5 lock icon\n", show);

@@ -146,10 +146,11 @@ namespace UnityEngine
 				var cs = g.comps.ToArray();
 				foreach (var c in cs) Off(c);
 				foreach (var c in cs) End(c);
-				foreach (var ch in g.transform.children.ToArray()) if (ch._parent == g.transform) Kill(ch.gameObject);
-				g.transform._parent?.children.Remove(g.transform);
+				// A parent counts as gone (== null) while its children are destroyed.
 				g.destroyed = true;
 				foreach (var c in cs) c.destroyed = true;
+				foreach (var ch in g.transform.children.ToArray()) if (ch._parent == g.transform) Kill(ch.gameObject);
+				g.transform._parent?.children.Remove(g.transform);
 			}
 			else if (o is Component c)
 			{
