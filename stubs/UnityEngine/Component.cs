@@ -48,8 +48,6 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Inv { who = this, name = methodName, due = Time.now + time });
 		public void CancelInvoke() => Engine.invokes.RemoveAll(i => ReferenceEquals(i.who, this));
-		public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => ReferenceEquals(i.who, this) && i.name == methodName);
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public class Transform : Component

@@ -109,8 +109,6 @@ namespace UnityEngine
 		public void SetFloat(string n, float v) { Set(n, v); }
 		public void SetTrigger(string n) { Set(n, 1); }
 		public int GetInteger(string n) => (int)Get(n);
-		public float GetFloat(string n) => Get(n);
-		public bool GetBool(string n) => Get(n) != 0;
 	}
 
 	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }

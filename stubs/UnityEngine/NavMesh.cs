@@ -30,7 +30,6 @@ namespace UnityEngine
 		public Vector3 destination { get => _destination; set => SetDestination(value); }
 		public bool pathPending => false;
 		public NavMeshPathStatus pathStatus => NavMeshPathStatus.PathComplete;
-		public float remainingDistance => hasPath ? Flat(_destination - transform.position).magnitude : 0;
 		public NavMeshPath path
 		{
 			get { NavMeshPath p = new NavMeshPath(); NavMesh.CalculatePath(transform.position, _destination, areaMask, p); return p; }

@@ -1,7 +1,6 @@
 // Stand-in for Unity's Time, Application, PlayerPrefs, Resources, Debug, Input and script attributes.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text.Json;
 
@@ -35,20 +34,13 @@ namespace UnityEngine
 
 	public static class PlayerPrefs
 	{
-		internal static Dictionary<string, string> cache;
+		internal static Dictionary<string, int> cache;
 		static string File_ => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
-		static Dictionary<string, string> D => cache ??= File.Exists(File_) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(File_)) : new Dictionary<string, string>();
-		static void Set(string key, string v) { D[key] = v; Save(); }
-		static string Get(string key, char type) => D.TryGetValue(key, out var v) && v[0] == type ? v.Substring(1) : null;
+		static Dictionary<string, int> D => cache ??= File.Exists(File_) ? JsonSerializer.Deserialize<Dictionary<string, int>>(File.ReadAllText(File_)) : new Dictionary<string, int>();
 		public static void Save() { Directory.CreateDirectory(Application.persistentDataPath); File.WriteAllText(File_, JsonSerializer.Serialize(D)); }
-		public static void SetInt(string key, int value) => Set(key, "i" + value.ToString(CultureInfo.InvariantCulture));
-		public static void SetFloat(string key, float value) => Set(key, "f" + value.ToString(CultureInfo.InvariantCulture));
-		public static void SetString(string key, string value) => Set(key, "s" + value);
-		public static int GetInt(string key, int defaultValue = 0) => Get(key, 'i') is string v ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0f) => Get(key, 'f') is string v ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
-		public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
+		public static void SetInt(string key, int value) { D[key] = value; Save(); }
+		public static int GetInt(string key, int defaultValue = 0) => D.TryGetValue(key, out int v) ? v : defaultValue;
 		public static bool HasKey(string key) => D.ContainsKey(key);
-		public static void DeleteAll() { D.Clear(); Save(); }
 	}
 
 	public class TextAsset : Object
@@ -70,7 +62,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) => Engine.log(message + "");
-		public static void LogWarning(object message) => Engine.log("Warning: " + message);
 		public static void LogError(object message) => Engine.log("Error: " + message);
 		public static void Break() { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
