@@ -93,8 +93,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		Vector3[] _points = new Vector3[2];
-		public int positionCount { get => _points.Length; set => Array.Resize(ref _points, value); }
-		public void SetVertexCount(int count) { positionCount = count; }
 		public void SetPosition(int i, Vector3 p) { _points[i] = p; }
 		public Vector3 GetPosition(int i) => _points[i];
 	}
