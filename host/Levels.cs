@@ -172,6 +172,8 @@ public static partial class Host
 				k._skidPos.Add(Go("Skid" + n[i], c, at).transform);
 			}
 			k._skidPrefab = Engine.Prefab(Go("Skid"));
+			k._crashFx = Fx("CrashFx", c); k._wreckFx = Fx("WreckFx", c); k._exhaustFx = Fx("ExhaustFx", c);
+			k._steeringWheelCenter = Go("SteeringWheel", c, new Vector3(-0.4f, 0.8f, 0.6f)).transform;
 		});
 		GameObject zombie = ZombiePrefab();
 		Spawner(r, "GateA", new Vector3(0, 0, 12), zombie, still: true);

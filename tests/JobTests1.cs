@@ -54,7 +54,7 @@ public class JobTests1 : GameTest
 	[Fact]
 	public void MapStartsAMissionThroughLoadingAndIntro()
 	{
-		Do("send " + Map + "1 OnPlayClicked", "wait 0.5");
+		Assert.Contains("PlayOneShot ZOMBIE_GRUNT", Do("send " + Map + "1 OnPlayClicked", "wait 0.5"));
 		Assert.IsType<GameState_FE>(Game.state.currentState);
 		Do("send " + Map + "0 OnPlayClicked");
 		Assert.True(Active("HUD/Loading") && !Active("HUD/FE"));
@@ -76,7 +76,7 @@ public class JobTests1 : GameTest
 		Entity hero = Hero, za = ZombieOf("GateA"), zb = ZombieOf("GateB");
 		LineRenderer line = Game.gameplay._bulletPath._lineRenderer;
 		TapAt(zb.position);
-		Do("wait 1");
+		Assert.Contains("PlayOneShot GUN_EMPTY", Do("wait 1"));
 		Assert.False(zb.locomotion.isDead);
 		Assert.Equal(Vector3.zero, line.GetPosition(0));
 		Do("send Game/Stats AddToPendingInventory AMMO 2");

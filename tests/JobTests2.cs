@@ -39,14 +39,16 @@ public class JobTests2 : GameTest
 		Do("press HUD/InGame/LeftTurn", "wait 0.5");
 		Assert.True(car.position.x < -0.1f);
 		Assert.Equal(1, Host.Find("DRIVING/Car/SkidBL").transform.childCount);
-		Assert.True(Game.sounds.GetComponents<AudioSource>().Last().isPlaying);	// the car's screech source
+		Assert.Contains("PlayOneShot Screech", output);
+		Assert.True(Host.Find("DRIVING/Car/SteeringWheel").transform.localEulerAngles.z > 1);
 		Assert.Equal(1, Get<UISprite>("HUD/InGame/LeftTurn/Icon/Arrow").alpha);
 		Do("release HUD/InGame/LeftTurn", "wait 0.5");
 		Assert.Equal(1, Pending(InventoryType.KILLS));
 		Do("wait 0.5");
 		Assert.Equal(0.5f, Meter.value, 2);
-		Do("wait 1.5");
+		Assert.Contains("PlayOneShot Crash", Do("wait 1.5"));
 		Assert.Equal("Your car is wrecked.", Text("HUD/GameOver/Text"));
+		Assert.True(Active("CrashFx") && Active("DRIVING/Car/ExhaustFx") && Active("DRIVING/Car/WreckFx"));	// the crash effect stays where it hit
 		Assert.Equal(0, Meter.value);
 		Assert.Equal(0, Get<UISprite>("HUD/InGame/LeftTurn/Icon/Arrow").alpha);
 		Assert.Contains(Engine.roots, g => g.name == "Skid(Clone)");	// skid marks left on the road

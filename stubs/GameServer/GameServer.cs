@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Threading;
@@ -19,15 +20,17 @@ public class GameServer
         public Dictionary<int, string> Names { get; set; } = new();
     }
 
+    const string DefaultKey = "YOUR_SECRET_KEY";    // ServerStats.SECRET_KEY
     readonly TcpListener _listener;
-    readonly string _file;
+    readonly string _file, _key;
     public Data data;
     public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
-    public GameServer(int port, string dataFile)
+    public GameServer(int port, string dataFile, string key = DefaultKey)
     {
         _listener = new TcpListener(IPAddress.Loopback, port);
         _file = dataFile;
+        _key = key;
         data = File.Exists(dataFile) ? JsonSerializer.Deserialize<Data>(File.ReadAllText(dataFile)) : new Data();
     }
 
@@ -62,10 +65,14 @@ public class GameServer
                 var kv = pair.Split('=');
                 form.Add(new(WebUtility.UrlDecode(kv[0]), WebUtility.UrlDecode(kv.Length > 1 ? kv[1] : "")));
             }
-            string answer;
-            lock (this) answer = Answer(Path.GetFileNameWithoutExtension(target.Split('?')[0]), form);
-            var text = answer ?? "Not Found";
-            var head = $"HTTP/1.1 {(answer == null ? "404 Not Found" : "200 OK")}\r\nContent-Type: text/plain\r\nContent-Length: {Encoding.UTF8.GetByteCount(text)}\r\nConnection: close\r\n\r\n";
+            // The game signs each request with the MD5 of its other fields' values, in order, and the secret key.
+            var signed = string.Concat(form.Where(kv => kv.Key != "hash").Select(kv => kv.Value)) + _key;
+            bool valid = form.Any(kv => kv.Key == "hash" && kv.Value == Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(signed))));
+            string answer = null;
+            if (valid) lock (this) answer = Answer(Path.GetFileNameWithoutExtension(target.Split('?')[0]), form);
+            var status = answer != null ? "200 OK" : valid ? "404 Not Found" : "403 Forbidden";
+            var text = answer ?? status.Substring(4);
+            var head = $"HTTP/1.1 {status}\r\nContent-Type: text/plain\r\nContent-Length: {Encoding.UTF8.GetByteCount(text)}\r\nConnection: close\r\n\r\n";
             var bytes = Encoding.UTF8.GetBytes(head + text);
             stream.Write(bytes, 0, bytes.Length);
         }
@@ -115,7 +122,8 @@ public class GameServer
             int i = Array.IndexOf(args, name);
             return i >= 0 ? args[i + 1] : Environment.GetEnvironmentVariable(env) ?? def;
         }
-        var server = new GameServer(int.Parse(Arg("--port", "GAMESERVER_PORT", "8089")), Arg("--data", "GAMESERVER_DATA", "gameserver.json")).Start();
+        var server = new GameServer(int.Parse(Arg("--port", "GAMESERVER_PORT", "8089")), Arg("--data", "GAMESERVER_DATA", "gameserver.json"),
+            Arg("--key", "GAMESERVER_KEY", DefaultKey)).Start();
         Console.WriteLine($"Game server stand-in on http://127.0.0.1:{server.Port}, data in {Path.GetFullPath(server._file)}");
         Thread.Sleep(Timeout.Infinite);
     }

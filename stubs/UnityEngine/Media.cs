@@ -72,7 +72,7 @@ namespace UnityEngine
 		public bool isPlaying => _playing && (loop || Now < _end) || Now < _shotEnd;
 		public void Play() { _playing = clip != null; _end = Now + (clip != null ? clip.length : 0); }
 		public void Stop() { _playing = false; _shotEnd = 0; }
-		public void PlayOneShot(AudioClip c, float volumeScale = 1) { _shotEnd = Mathf.Max(_shotEnd, Now + c.length); }
+		public void PlayOneShot(AudioClip c, float volumeScale = 1) { _shotEnd = Mathf.Max(_shotEnd, Now + c.length); Engine.log("PlayOneShot " + c.name); }
 	}
 
 	public class ParticleSystem : Component
