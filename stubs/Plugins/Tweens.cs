@@ -13,22 +13,18 @@ public class EventDelegate
 
 public abstract class UITweener : MonoBehaviour
 {
-	public float duration = 1f, delay;
-	public bool ignoreTimeScale = true;
+	public float duration = 1f;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
-	float factor, wait;
+	float factor;
 
-	public float tweenFactor { get { return factor; } set { factor = Mathf.Clamp01(value); Sample(factor); } }
+	public float tweenFactor { set { factor = Mathf.Clamp01(value); Sample(factor); } }
 	protected abstract void Sample(float f);
-	public void ResetToBeginning() { wait = delay; tweenFactor = 0f; }
+	public void ResetToBeginning() { tweenFactor = 0f; }
 	public void PlayForward() { enabled = true; }
-
-	void Start() { wait = delay; }
 
 	void Update()
 	{
-		float dt = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-		if ((wait -= dt) > 0f) return;
+		float dt = Time.unscaledDeltaTime;
 		tweenFactor = duration > 0f ? factor + dt / duration : 1f;
 		if (factor < 1f) return;
 		enabled = false;
@@ -39,7 +35,7 @@ public abstract class UITweener : MonoBehaviour
 	{
 		T t = go.GetComponent<T>();
 		if (t == null) t = go.AddComponent<T>();
-		t.duration = duration; t.factor = 0f; t.wait = t.delay; t.enabled = true;
+		t.duration = duration; t.factor = 0f; t.enabled = true;
 		return t;
 	}
 }

@@ -29,8 +29,8 @@ public class UIRoot : MonoBehaviour { public int activeHeight = 720; }
 
 public class UIAnchor : MonoBehaviour
 {
-	public enum Side { BottomLeft, Left, TopLeft, Top, TopRight, Right, BottomRight, Bottom, Center }
-	public Side side = Side.Center;
+	public enum Side { TopLeft, Top, TopRight }
+	public Side side;
 }
 
 public class UIProgressBar : MonoBehaviour

@@ -19,7 +19,6 @@ namespace UnityEngine
 		static double fixedLag;
 
 		public static Action<string> log = Console.WriteLine;
-		public static int frameCount => Time.frameCount;
 		public static List<GameObject> roots => objects.FindAll(g => !g.destroyed && g.transform._parent is null && !g.asset);
 		public static void RegisterLevel(string name, Action build) => levels[name] = build;
 		public static GameObject Prefab(GameObject go)
@@ -49,7 +48,6 @@ namespace UnityEngine
 			Time.dt = Time.udt = 0;
 			Time.timeScale = 1;
 			Time.frames = 0;
-			Application.loadedLevelName = "";
 			Input.Reset();
 			Random.seed = 0;
 			PlayerPrefs.cache = null;
@@ -86,7 +84,6 @@ namespace UnityEngine
 				string n = pending;
 				pending = null;
 				foreach (var r in roots) if (!r.keep) Kill(r);
-				Application.loadedLevelName = n;
 				if (levels.TryGetValue(n, out var build)) build(); else Debug.LogError("Level '" + n + "' is not registered");
 			}
 			Input.down.Clear();

@@ -12,7 +12,7 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, orthographicSize = 5;
+		public float fieldOfView = 60, nearClipPlane = 0.3f, orthographicSize = 5;
 		public bool orthographic;
 		public float aspect => (float)Screen.width / Screen.height;
 
@@ -71,22 +71,15 @@ namespace UnityEngine
 
 		public bool isPlaying => _playing && (loop || Now < _end) || Now < _shotEnd;
 		public void Play() { _playing = clip != null; _end = Now + (clip != null ? clip.length : 0); }
-		public void Stop() { _playing = false; _shotEnd = 0; }
 		public void PlayOneShot(AudioClip c, float volumeScale = 1) { _shotEnd = Mathf.Max(_shotEnd, Now + c.length); }
 	}
 
 	public class ParticleSystem : Component
 	{
-		public bool loop = true, playOnAwake = true;
-		public float duration = 5;
-		bool _playing;
-		float _start;
-
-		public bool isPlaying => _playing && (loop || Time.time < _start + duration);
-		public void Play() { _playing = true; _start = Time.time; }
-		public void Stop() { _playing = false; }
+		public bool loop = true;
+		public void Play() { }
+		public void Stop() { }
 		public void Clear() { }
-		void OnEnable() { if (playOnAwake) Play(); }
 	}
 
 	public class LineRenderer : Component
@@ -109,7 +102,7 @@ namespace UnityEngine
 		public int GetInteger(string n) => (int)Get(n);
 	}
 
-	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
+	public enum TextureFormat { RGB24 = 3 }
 
 	public class Texture : Object
 	{
@@ -118,22 +111,20 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		TextureFormat _format;
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { this.width = width; this.height = height; _format = format; }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { this.width = width; this.height = height; }
 		public void ReadPixels(Rect source, int destX, int destY) { }
 
-		// A valid PNG of blank (zero) pixels.
+		// A valid RGB PNG of blank (zero) pixels.
 		public byte[] EncodeToPNG()
 		{
-			int channels = _format == TextureFormat.RGB24 ? 3 : 4;
 			MemoryStream idat = new MemoryStream();
 			using (ZLibStream z = new ZLibStream(idat, CompressionLevel.Optimal, true))
-				z.Write(new byte[(width * channels + 1) * height]);
+				z.Write(new byte[(width * 3 + 1) * height]);
 			byte[] ihdr = new byte[13];
 			BinaryPrimitives.WriteInt32BigEndian(ihdr, width);
 			BinaryPrimitives.WriteInt32BigEndian(ihdr.AsSpan(4), height);
 			ihdr[8] = 8;
-			ihdr[9] = (byte)(channels == 3 ? 2 : 6);
+			ihdr[9] = 2;
 			MemoryStream png = new MemoryStream();
 			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
 			Chunk(png, "IHDR", ihdr);

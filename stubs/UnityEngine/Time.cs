@@ -27,7 +27,6 @@ namespace UnityEngine
 		public static bool isPlaying => true;
 		public static int targetFrameRate;
 		public static string dataPath = Temp("Data"), persistentDataPath = Temp("Persistent");
-		public static string loadedLevelName { get; internal set; } = "";
 		public static void LoadLevel(string name) => Engine.pending = name;
 		public static void OpenURL(string url) => Engine.log("OpenURL " + url);
 	}
@@ -61,20 +60,16 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static void Log(object message) => Engine.log(message + "");
 		public static void LogError(object message) => Engine.log("Error: " + message);
 		public static void Break() { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch
 	{
-		public Vector2 position, deltaPosition;
-		public int fingerId;
-		public TouchPhase phase;
+		public Vector2 position;
 	}
-	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32 }
+	public enum KeyCode { Space = 32 }
 
 	public static class Input
 	{
@@ -83,14 +78,12 @@ namespace UnityEngine
 		internal static HashSet<KeyCode> down = new HashSet<KeyCode>();
 		public static Vector3 mousePosition { get; set; }
 		public static bool touchSupported { get; set; }
-		public static Touch[] touches => (Touch[])touchList.Clone();
 		public static int touchCount => touchList.Length;
 		public static Touch GetTouch(int index) => touchList[index];
-		public static void SetTouches(params Touch[] touches) => touchList = touches;
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 		public static void PressKey(KeyCode key) => next.Add(key);
 		internal static void NextFrame() { (down, next) = (next, down); next.Clear(); }
-		internal static void Reset() { touchList = new Touch[0]; next.Clear(); down.Clear(); mousePosition = Vector3.zero; touchSupported = false; }
+		internal static void Reset() { next.Clear(); down.Clear(); mousePosition = Vector3.zero; touchSupported = false; }
 	}
 
 	public class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
