@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 using System.Collections;
 using System.Security.Cryptography;
 using System.Text;
@@ -72,6 +71,12 @@ public static class MathUtil {
 	}
 
 	public static string Md5Sum(string text) {
-		return Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(text)));
+		MD5 md5 = MD5.Create();
+		byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(text));
+		StringBuilder hex = new StringBuilder();
+		foreach(byte b in hash) {
+			hex.Append(b.ToString("x2"));
+		}
+		return hex.ToString();
 	}
 }
