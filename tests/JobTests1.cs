@@ -3,7 +3,8 @@ using Facebook.Unity;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1 to 10 of the design, one test each, played through the host from the map.
+// The jobs of the boot to the map, starting a mission, on foot, zombies, hostages, talking, interactions,
+// winning, failing and the survival clock, one test each, played through the host from the map.
 public class JobTests1 : GameTest
 {
 	const string Map = "HUD/FE/MapPanel/Missions/Mission";
@@ -79,16 +80,16 @@ public class JobTests1 : GameTest
 		Do("wait 1");
 		Assert.False(zb.locomotion.isDead);
 		Assert.Equal(Vector3.zero, line.GetPosition(0));
-		Do("send Game/Stats AddToPendingInventory AMMO 2");
+		Do("send HUD/PauseMenu AddBullets");
 		TapAt(zb.position);
 		Assert.True(Until(() => line.enabled, 2));
 		Do("wait 0.3");
 		Assert.True(zb.locomotion.isDead && MathUtil.IsInFront(hero.transform, zb.transform, 0.95f));
-		Assert.Equal((1, 1, "x1"), (Pending(InventoryType.KILLS), Pending(InventoryType.AMMO), Text("HUD/InGame/Ammo")));
+		Assert.Equal((1, 9, "x9"), (Pending(InventoryType.KILLS), Pending(InventoryType.AMMO), Text("HUD/InGame/Ammo")));
 		TapAt(za.position);
 		Do("wait 1");
 		Assert.False(za.locomotion.isDead);
-		Assert.Equal((1, 0), (Pending(InventoryType.KILLS), Pending(InventoryType.AMMO)));
+		Assert.Equal((1, 8), (Pending(InventoryType.KILLS), Pending(InventoryType.AMMO)));
 		Assert.InRange(line.GetPosition(0).z, 5.7f, 6.3f);
 		TapAt(new Vector3(-1.5f, 0, 1));
 		Do("wait 1");
@@ -135,7 +136,7 @@ public class JobTests1 : GameTest
 		Do("wait 0.1");
 		Assert.True(ai.targetEnt == null && !hostage.hostage._followLine.enabled);
 		Assert.True(Vector3.Dot(hostage.position - from, away) > 0.3f);
-		Do("send Game/Stats AddToPendingInventory AMMO 1");
+		Do("send HUD/PauseMenu AddBullets");
 		TapAt(zb.position + Vector3.up);
 		Assert.True(Until(() => zb.locomotion.isDead, 2));
 		Do("wait 0.5");
