@@ -99,7 +99,7 @@ public static partial class Host
 		Entity e = Ent(n, p, pos, InteractiveLayer, Vector3.one);
 		GameObject icon = Go("Icon", e.gameObject, new Vector3(0, 1.8f, 0), IconLayer);
 		icon.Add<InteractionIcon>();
-		icon.Add<BoxCollider>(b => b.size = Vector3.one * 0.6f);
+		icon.Add<BoxCollider>(b => { b.size = Vector3.one * 0.6f; b.isTrigger = true; });
 		return e.gameObject.Add(set);
 	}
 
@@ -127,6 +127,7 @@ public static partial class Host
 		Pickup(r, "KeyBox", new Vector3(-2, 0, -2), i => i._items.Add(InventoryType.KEY));
 		InteractionWithIcon lg = Pickup(r, "LockedGate", new Vector3(0, 0, -5), i => i._keys.Add(InventoryType.KEY));
 		lg._blocker = Wall(lg.gameObject, "Bars", Vector3.zero, new Vector3(3, 2.5f, 0.3f));
+		lg.GetComponent<BoxCollider>().isTrigger = true;	// only the bars block the way
 		GameObject shock = Go("Shockwave");
 		shock.Add<Shockwave>();
 		Ent("Barrel", r, new Vector3(6, 0, 11), InteractiveLayer, Vector3.one).gameObject.Add<Explosive>(x => { x._shockwavePrefab = Engine.Prefab(shock); });
@@ -156,8 +157,7 @@ public static partial class Host
 		Gameplay_Driving gp = Level<Gameplay_Driving>("DRIVING", out GameObject r);
 		Entity car = gp._mainEntity = Ent("Car", r, Vector3.zero, 0, new Vector3(1.8f, 1, 3.6f));
 		GameObject c = car.gameObject;
-		// Nothing stops the car at a wall, so two crashes at full speed wreck it.
-		c.Add<Rigidbody>(b => { b.angularDrag = 3; b.drag = 0.5f; });
+		c.Add<Rigidbody>(b => { b.mass = 1000; b.angularDrag = 3; b.drag = 0.5f; });
 		c.Add<Health>(h => h._initialHealth = 100);
 		c.Add<Car>(k =>
 		{
@@ -178,7 +178,7 @@ public static partial class Host
 		GameObject zombie = ZombiePrefab();
 		Spawner(r, "GateA", new Vector3(0, 0, 12), zombie, still: true);
 		Spawner(r, "GateB", new Vector3(0.5f, 0, 20), zombie, still: true);
-		Ent("Roadblock", r, new Vector3(-4, 0, 14), 0, new Vector3(2, 1.5f, 1)).gameObject.Add<HealthDamager>(h => h._damage = 50);
+		Ent("Roadblock", r, new Vector3(-6, 0, 25), 0, new Vector3(2, 1.5f, 1)).gameObject.Add<HealthDamager>(h => h._damage = 50);
 		Wall(r, "WallL", new Vector3(-8, 0, 20), new Vector3(0.5f, 2, 60));
 		Wall(r, "WallR", new Vector3(8, 0, 20), new Vector3(0.5f, 2, 60));
 		Wall(r, "WallEnd", new Vector3(0, 0, 45), new Vector3(16, 2, 0.5f));
@@ -203,6 +203,7 @@ public static partial class Host
 	{
 		Gameplay_Tank gp = Level<Gameplay_Tank>("TANK", out GameObject r);
 		Entity t = gp._mainEntity = Walker("Tank", r, Vector3.zero, 0, AiType.USER, 4, new Vector3(2, 1.5f, 3));
+		t.rigidbody.mass = 1000;
 		t.gameObject.Add<Hero>(h => h._head = Head(t));
 		t.gameObject.Add<Tank>();
 		t.gameObject.Add<Health>();

@@ -24,12 +24,12 @@ public class JobTests1 : GameTest
 		Do("tap 640 360", "tap 640 360");
 	}
 
-	// Walks near gate B (clear of its barrel) until zombie B notices the hero; a tap that hits the zombie is tried again.
+	// Walks to 3 units short of the zombie until it notices the hero; a tap that hits something is tried again.
 	bool Bait(Entity zombie)
 	{
 		for (int i = 0; i < 8; i++)
 		{
-			TapAt(new Vector3(4.5f, 0, 9));
+			TapAt(zombie.position + (Hero.position - zombie.position).normalized * 3);
 			if (Until(() => Villain(zombie).targetEnt == Hero, 3)) return true;
 		}
 		return false;
@@ -109,9 +109,8 @@ public class JobTests1 : GameTest
 		Assert.True(Bait(zb));
 		Do("press 0 200");
 		Assert.True(Until(() => Villain(zb).targetEnt == null, 12));
-		Do("release", "wait 15", "press 1280 520");
-		Assert.True(Until(() => Villain(zb).targetEnt == hero, 15));
 		Do("release");
+		Assert.True(Bait(zb));
 		Assert.True(Until(() => hero.locomotion.isDead, 6));
 		Assert.True(zb.zombie.isKiller);
 		Assert.True(Until(() => za.ai.currentAI is EatUser, 1));
@@ -129,7 +128,7 @@ public class JobTests1 : GameTest
 		Assert.True(ai.targetEnt == Hero && hostage.hostage._followLine.enabled);
 		Assert.True(Until(() => Text("HUD/InfoBox/Label") == "Lead the survivor to the safe zone (1 to go).", 2));
 		Assert.True(Bait(zb));
-		TapAt(new Vector3(14, 0, 2));
+		TapAt(new Vector3(2, 0, 0));
 		Assert.True(Until(() => MathUtil.Distance_XZ(zb.position, hostage.position) < 3.8f, 4));
 		Vector3 from = hostage.position, away = (from - zb.position).normalized;
 		TapAt(hostage.position + Vector3.up);
@@ -182,6 +181,9 @@ public class JobTests1 : GameTest
 		Assert.True(Active("HUD/InGame/Key"));
 		TapAt(Host.Find("CITY/LockedGate/Icon").transform.position);
 		Assert.True(Active("CITY/LockedGate/Bars"));
+		TapAt(new Vector3(0, 0, -7));
+		Do("wait 3");
+		Assert.InRange(Hero.position.z, -4.6f, -4.2f);	// the bars hold him
 		TapAt(Host.Find("CITY/AmmoCrate/Icon").transform.position);
 		Assert.Equal((5, "x5"), (Pending(InventoryType.AMMO), Text("HUD/InGame/Ammo")));
 		Assert.False(Active("CITY/AmmoCrate/Icon"));
@@ -194,6 +196,10 @@ public class JobTests1 : GameTest
 		Assert.True(Until(() => Host.Find("CITY/Barrel") == null, 2));
 		Assert.True(zb.locomotion.isDead);
 		Assert.Equal((1, 4), (Pending(InventoryType.KILLS), Pending(InventoryType.AMMO)));
+		Do("wait 0.5");
+		TapAt(new Vector3(0, 0, -7));
+		Do("wait 1");
+		Assert.InRange(Hero.position.z, -7.1f, -6.5f);	// through the open gate
 	}
 
 	[Fact]

@@ -45,11 +45,13 @@ public class JobTests2 : GameTest
 		Assert.Equal(1, Get<UISprite>("HUD/InGame/LeftTurn/Icon/Arrow").alpha);
 		Do("release HUD/InGame/LeftTurn", "wait 0.5");
 		Assert.Equal(1, Pending(InventoryType.KILLS));
-		Do("wait 0.5");
-		Assert.Equal(0.5f, Meter.value, 2);
-		Assert.Contains("PlayOneShot Crash", Do("wait 1.5"));
+		Assert.Contains("PlayOneShot Crash", Do("wait 1.6"));	// into the left wall: it stops there
+		Assert.True(car.position.x > -6.2f && car.rigidbody.velocity.x == 0);
+		Assert.Equal(0.4f, Meter.value, 2);
+		Assert.True(Active("CrashFx") && Active("DRIVING/Car/ExhaustFx"));	// the crash effect stays where it hit
+		Do("wait 1");	// along the wall into the roadblock
 		Assert.Equal("Your car is wrecked.", Text("HUD/GameOver/Text"));
-		Assert.True(Active("CrashFx") && Active("DRIVING/Car/ExhaustFx") && Active("DRIVING/Car/WreckFx"));	// the crash effect stays where it hit
+		Assert.True(Active("DRIVING/Car/WreckFx"));
 		Assert.Equal(0, Meter.value);
 		Assert.Equal(0, Get<UISprite>("HUD/InGame/LeftTurn/Icon/Arrow").alpha);
 		Assert.Contains(Engine.roots, g => g.name == "Skid(Clone)");	// skid marks left on the road
@@ -90,6 +92,7 @@ public class JobTests2 : GameTest
 		Assert.All(Zombies(), z => Assert.Same(tank, ((VillainAI)z.ai.currentAI).targetEnt));
 		Assert.True(Until(() => Meter.value < 1, 20));
 		Assert.Equal(0.75f, tank.health._currentHealth);
+		Assert.All(Zombies(), z => Assert.True(MathUtil.Distance_XZ(z.position, tank.position) > 1.3f));	// at its side, not inside
 		ShootZombies();
 		Assert.Empty(Zombies());
 		Do("wait 3");

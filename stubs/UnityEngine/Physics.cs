@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Force, Acceleration, Impulse }
 
 	public struct LayerMask
 	{
@@ -24,9 +24,8 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider;
-		public Vector3 point, normal;
+		public Vector3 point;
 		public float distance;
-		public Transform transform => collider.transform;
 	}
 
 	public struct ContactPoint { public Vector3 point, normal; }
@@ -34,7 +33,6 @@ namespace UnityEngine
 	public class Collision
 	{
 		public GameObject gameObject;
-		public Collider collider;
 		public Vector3 relativeVelocity;
 		public ContactPoint[] contacts;
 	}
@@ -124,18 +122,17 @@ namespace UnityEngine
 				if ((mask & (1 << c.gameObject.layer)) == 0) continue;
 				Bounds b = c.bounds, grown = new Bounds(b.center, b.size + Vector3.one * (2 * radius));
 				float enter = float.NegativeInfinity, exit = float.PositiveInfinity;
-				Vector3 normal = Vector3.zero;
 				bool miss = false;
 				for (int k = 0; k < 3 && !miss; k++)
 				{
 					float o = ray.origin[k], d = ray.direction[k], lo = grown.min[k], hi = grown.max[k];
 					if (Mathf.Abs(d) < 1e-9f) { miss = o < lo || o > hi; continue; }
 					float t1 = (lo - o) / d, t2 = (hi - o) / d;
-					if (Mathf.Min(t1, t2) > enter) { enter = Mathf.Min(t1, t2); normal = Vector3.zero; normal[k] = d > 0 ? -1 : 1; }
+					enter = Mathf.Max(enter, Mathf.Min(t1, t2));
 					exit = Mathf.Min(exit, Mathf.Max(t1, t2));
 				}
 				if (miss || enter > exit || enter < 0 || enter > maxDistance) continue;
-				hits.Add(new RaycastHit { collider = c, distance = enter, normal = normal, point = b.ClosestPoint(ray.GetPoint(enter)) });
+				hits.Add(new RaycastHit { collider = c, distance = enter, point = b.ClosestPoint(ray.GetPoint(enter)) });
 			}
 			return hits;
 		}
@@ -167,6 +164,18 @@ namespace UnityEngine
 
 		static HashSet<(Collider, Collider)> _touching = new HashSet<(Collider, Collider)>();
 
+		// Boxes this close count as touching, so a body pushed out of a collider stays in contact.
+		const float ContactOffset = 0.01f;
+
+		// Whether a solid collider of the scenery stands between two points. Bodies are not part of
+		// the nav mesh, so the mover's and its target's colliders never block.
+		internal static bool Blocked(Vector3 from, Vector3 to)
+		{
+			foreach (RaycastHit h in Cast(new Ray(from, to - from), 0, Vector3.Distance(from, to), ~0))
+				if (!h.collider.isTrigger && h.collider.attachedRigidbody == null) return true;
+			return false;
+		}
+
 		// Called by the frame loop after each fixed step's FixedUpdate calls.
 		internal static void Step(float dt)
 		{
@@ -178,24 +187,39 @@ namespace UnityEngine
 			List<Rigidbody> bodies = all.ConvertAll(c => c.attachedRigidbody);
 			List<Bounds> boxes = all.ConvertAll(c => c.bounds);
 			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
-			List<(int, int, bool)> events = new List<(int, int, bool)>();
+			List<(int i, int j, bool first, Vector3 normal, Vector3 point, Vector3 velocity)> events = new List<(int, int, bool, Vector3, Vector3, Vector3)>();
 			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++)
 				{
 					Rigidbody ri = bodies[i], rj = bodies[j];
 					Bounds a = boxes[i], b = boxes[j];
-					if (ri == rj || a.min.x >= b.max.x || a.max.x <= b.min.x || a.min.y >= b.max.y || a.max.y <= b.min.y || a.min.z >= b.max.z || a.max.z <= b.min.z)
+					Vector3 lo = Vector3.Max(a.min, b.min), hi = Vector3.Min(a.max, b.max), depth = hi - lo;
+					if (ri == rj || Mathf.Min(depth.x, Mathf.Min(depth.y, depth.z)) < -ContactOffset)
 						continue;
-					bool trigger = all[i].isTrigger || all[j].isTrigger;
+					bool trigger = all[i].isTrigger || all[j].isTrigger, moveI = ri != null && !ri.isKinematic, moveJ = rj != null && !rj.isKinematic;
 					// Collision messages need a body that is not kinematic; triggers need any body.
-					if (!trigger && (ri == null || ri.isKinematic) && (rj == null || rj.isKinematic)) continue;
+					if (!trigger && !moveI && !moveJ) continue;
 					bool first = !_touching.Contains((all[i], all[j])) && !_touching.Contains((all[j], all[i]));
 					now.Add((all[i], all[j]));
-					if (first || !trigger) events.Add((i, j, first));
+					if (trigger)
+					{
+						if (first) events.Add((i, j, true, default, default, default));
+						continue;
+					}
+					int k = depth.x <= depth.y && depth.x <= depth.z ? 0 : depth.y <= depth.z ? 1 : 2;
+					Vector3 normal = Vector3.zero;
+					normal[k] = a.center[k] >= b.center[k] ? 1 : -1;
+					events.Add((i, j, first, normal, (lo + hi) * 0.5f, (ri != null ? ri.velocity : Vector3.zero) - (rj != null ? rj.velocity : Vector3.zero)));
+					// Moving bodies are pushed out along the normal and lose their speed into each
+					// other, shared by their inverse masses (half each when both are alike).
+					float wi = moveI ? 1 / ri.mass : 0, wj = moveJ ? 1 / rj.mass : 0, push = Mathf.Max(depth[k], 0) / (wi + wj);
+					float closing = Mathf.Min(Vector3.Dot((moveI ? ri.velocity : Vector3.zero) - (moveJ ? rj.velocity : Vector3.zero), normal), 0) / (wi + wj);
+					if (moveI) Separate(ri, normal * (push * wi), normal * (-closing * wi), all, bodies, boxes);
+					if (moveJ) Separate(rj, normal * (-push * wj), normal * (closing * wj), all, bodies, boxes);
 				}
 			_touching = now;
 
-			foreach ((int i, int j, bool first) in events)
+			foreach ((int i, int j, bool first, Vector3 normal, Vector3 point, Vector3 velocity) in events)
 			{
 				Collider ci = all[i], cj = all[j];
 				if (ci == null || cj == null) continue;
@@ -205,15 +229,19 @@ namespace UnityEngine
 					Send(cj, bodies[j], "OnTriggerEnter", ci);
 					continue;
 				}
-				Bounds a = boxes[i], b = boxes[j];
-				Vector3 lo = Vector3.Max(a.min, b.min), hi = Vector3.Min(a.max, b.max), depth = hi - lo, normal = Vector3.zero;
-				int k = depth.x <= depth.y && depth.x <= depth.z ? 0 : depth.y <= depth.z ? 1 : 2;
-				normal[k] = a.center[k] >= b.center[k] ? 1 : -1;
-				Vector3 point = (lo + hi) * 0.5f, vi = bodies[i] != null ? bodies[i].velocity : Vector3.zero, vj = bodies[j] != null ? bodies[j].velocity : Vector3.zero;
 				string msg = first ? "OnCollisionEnter" : "OnCollisionStay";
-				Send(ci, bodies[i], msg, new Collision { gameObject = cj.gameObject, collider = cj, relativeVelocity = vi - vj, contacts = new[] { new ContactPoint { point = point, normal = normal } } });
-				Send(cj, bodies[j], msg, new Collision { gameObject = ci.gameObject, collider = ci, relativeVelocity = vj - vi, contacts = new[] { new ContactPoint { point = point, normal = Vector3.zero - normal } } });
+				Send(ci, bodies[i], msg, new Collision { gameObject = cj.gameObject, relativeVelocity = velocity, contacts = new[] { new ContactPoint { point = point, normal = normal } } });
+				Send(cj, bodies[j], msg, new Collision { gameObject = ci.gameObject, relativeVelocity = -velocity, contacts = new[] { new ContactPoint { point = point, normal = -normal } } });
 			}
+		}
+
+		// Moves the body and changes its velocity, then refreshes the boxes of its colliders.
+		static void Separate(Rigidbody body, Vector3 move, Vector3 dv, List<Collider> all, List<Rigidbody> bodies, List<Bounds> boxes)
+		{
+			body.transform.position += move;
+			body.velocity += dv;
+			for (int m = 0; m < all.Count; m++)
+				if (bodies[m] == body) boxes[m] = all[m].bounds;
 		}
 
 		// To the collider's object and, if elsewhere, to its rigidbody's object.
