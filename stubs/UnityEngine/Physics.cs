@@ -209,11 +209,12 @@ namespace UnityEngine
 					int k = depth.x <= depth.y && depth.x <= depth.z ? 0 : depth.y <= depth.z ? 1 : 2;
 					Vector3 normal = Vector3.zero;
 					normal[k] = a.center[k] >= b.center[k] ? 1 : -1;
-					events.Add((i, j, first, normal, (lo + hi) * 0.5f, (ri != null ? ri.velocity : Vector3.zero) - (rj != null ? rj.velocity : Vector3.zero)));
+					Vector3 velocity = (ri != null ? ri.velocity : Vector3.zero) - (rj != null ? rj.velocity : Vector3.zero);
+					events.Add((i, j, first, normal, (lo + hi) * 0.5f, velocity));
 					// Moving bodies are pushed out along the normal and lose their speed into each
 					// other, shared by their inverse masses (half each when both are alike).
 					float wi = moveI ? 1 / ri.mass : 0, wj = moveJ ? 1 / rj.mass : 0, push = Mathf.Max(depth[k], 0) / (wi + wj);
-					float closing = Mathf.Min(Vector3.Dot((moveI ? ri.velocity : Vector3.zero) - (moveJ ? rj.velocity : Vector3.zero), normal), 0) / (wi + wj);
+					float closing = Mathf.Min(Vector3.Dot(velocity, normal), 0) / (wi + wj);
 					if (moveI) Separate(ri, normal * (push * wi), normal * (-closing * wi), all, bodies, boxes);
 					if (moveJ) Separate(rj, normal * (-push * wj), normal * (closing * wj), all, bodies, boxes);
 				}
