@@ -55,4 +55,13 @@ public abstract class GameTest : IDisposable
 	{
 		Do("send HUD/FE/MapPanel/Missions/Mission" + idx + " OnPlayClicked", "wait 1", "send HUD/LevelIntro Dismiss", "wait 1");
 	}
+
+	// The first mission, its intro and intro dialog (two lines) passed.
+	protected void PlayCity()
+	{
+		Play(0);
+		Do("tap 640 360", "tap 640 360");
+	}
+
+	protected static Entity ZombieOf(string gate) => Game.entities.entities.First(e => e.zombie != null && e.spawnGate.name == gate);
 }

@@ -11,18 +11,9 @@ public class JobTests1 : GameTest
 
 	static Entity Hero => Game.gameplay._mainEntity;
 
-	static Entity ZombieOf(string gate) => Game.entities.entities.First(e => e.zombie != null && e.spawnGate.name == gate);
-
 	static VillainAI Villain(Entity zombie) => (VillainAI)zombie.ai.currentAI;
 
 	static string Text(string path) => Get<UILabel>(path).text;
-
-	// The first mission, its intro and intro dialog (two lines) passed.
-	void PlayCity()
-	{
-		Play(0);
-		Do("tap 640 360", "tap 640 360");
-	}
 
 	// Walks to 3 units short of the zombie until it notices the hero; a tap that hits something is tried again.
 	bool Bait(Entity zombie)

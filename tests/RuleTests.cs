@@ -109,9 +109,8 @@ public class RuleTests : GameTest
 	[Fact]
 	public void AZombieDoesNotChaseThroughAWall()
 	{
-		Play(0);
-		Do("tap 640 360", "tap 640 360");
-		Entity zombie = Game.entities.entities.First(e => e.zombie != null && e.spawnGate.name == "GateA");
+		PlayCity();
+		Entity zombie = ZombieOf("GateA");
 		// The hero just before the city's wall, the zombie just behind it, well within its notice range.
 		Game.gameplay._mainEntity.transform.position = new Vector3(-3, 0, 5.2f);
 		zombie.transform.position = new Vector3(-3, 0, 7);
