@@ -182,7 +182,7 @@ public static partial class Host
 		{
 			Type ct = c.GetType();
 			var vals = ct.GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => Simple(f.FieldType)).Select(f => f.Name + "=" + Fmt(f.GetValue(c)))
-				.Concat(ct.GetProperties(BindingFlags.Instance | BindingFlags.Public).Where(p => p.GetIndexParameters().Length == 0 && Simple(p.PropertyType) && !new[] { typeof(UnityEngine.Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform) }.Contains(p.DeclaringType))
+				.Concat(ct.GetProperties(BindingFlags.Instance | BindingFlags.Public).Where(p => p.CanRead && p.GetIndexParameters().Length == 0 && Simple(p.PropertyType) && !new[] { typeof(UnityEngine.Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform) }.Contains(p.DeclaringType))
 				.Select(p => p.Name + "=" + Fmt(p.GetValue(c))));
 			_out.AppendLine("  " + ct.Name + (c is Behaviour b && !b.enabled ? " (disabled)" : "") + " " + string.Join(", ", vals));
 		}
