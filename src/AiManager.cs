@@ -104,10 +104,8 @@ public class AiManager : Module
 			}
 		}
 
-		// The outgoing AI is shut down even when re-setting the same type, and then is not
-		// re-entered because it is still current, leaving it disabled.
 		_prevAI = _currentAI;
-		if( _prevAI != null )
+		if( _prevAI != null && _prevAI != _ais[typeof(T)] )
 		{
 			_prevAI.OnExit();
 			_prevAI.enabled = false;

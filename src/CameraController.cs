@@ -130,13 +130,15 @@ public class CameraController : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Tolerance widens the 0..1 viewport on every side, e.g. 0.1 accepts -0.1 to 1.1.
+	/// Tolerance widens the 0..1 viewport on every side, e.g. 0.1 accepts -0.1 to 1.1. Points behind
+	/// the camera are never on screen.
 	/// </summary>
 	public bool IsOnScreen(Vector3 pos, float tolerance = 0f) {
 		
 		Vector3 camPos = _cam.WorldToViewportPoint(pos);
 		
 		return(
+			camPos.z > 0f &&
 			camPos.x >= -tolerance &&
 			camPos.x <= 1f+tolerance &&
 			camPos.y >= -tolerance &&

@@ -4,7 +4,10 @@ public class DisableInRelease : MonoBehaviour
 {
 	protected void Awake()
 	{
-		// Deactivates its object on every run, whatever the build.
-		gameObject.SetActive(false);
+		// Debug and development builds keep their object.
+		if (!Debug.isDebugBuild)
+		{
+			gameObject.SetActive(false);
+		}
 	}
 }

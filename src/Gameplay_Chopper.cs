@@ -39,10 +39,11 @@ public class Gameplay_Chopper : Gameplay {
         // The tap effect is created only once per level; later OnEnter calls reuse it.
         if(_tapEffect == null && prefab != null) {
             GameObject obj = (GameObject)GameObject.Instantiate(prefab);
-            if(obj.GetComponent<ParticleCache>() == null) {
+            _tapEffect = obj.GetComponent<ParticleCache>();
+            if(_tapEffect == null) {
                 _tapEffect = obj.AddComponent<ParticleCache>();
-                _tapEffect.Disable();
             }
+            _tapEffect.Disable();
         }
         
 

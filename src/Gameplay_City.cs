@@ -48,10 +48,11 @@ public class Gameplay_City : Gameplay {
         GameObject prefab = Game.state.GetState<GameState_Running>()._tapEffectPrefab;
         if(_tapEffect == null && prefab != null) {
             GameObject obj = (GameObject)GameObject.Instantiate(prefab);
-            if(obj.GetComponent<ParticleCache>() == null) {
+            _tapEffect = obj.GetComponent<ParticleCache>();
+            if(_tapEffect == null) {
                 _tapEffect = obj.AddComponent<ParticleCache>();
-                _tapEffect.Disable();
             }
+            _tapEffect.Disable();
         }
     }
     

@@ -51,6 +51,9 @@ public class Gameplay_Driving : Gameplay {
     }
     
     protected void LateUpdate () {
+        if (_car == null) {
+            return;
+        }
         // Pressing both sides at once cancels out and gives no rotation.
         if (_isLeftPressed && !_isRightPressed) {
             _car.Rotate(-1);

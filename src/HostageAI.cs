@@ -42,10 +42,12 @@ public class HostageAI : BaseAI
 	{
 		if( _targetEnt != null )
 		{
-			// Squared distance avoids a square root; beyond the range the hostage loses its leader
-			// and slows to wander speed.
+			// Squared distance avoids a square root; beyond the range the hostage leaves its leader
+			// and wanders again.
 			if( MathUtil.DistanceSq_XZ( position, _targetEnt.position ) > ( _lostSightRange * _lostSightRange ) )
 			{
+				_targetEnt.followers.Remove( entity );
+				SetTargetEnt( null );
 				_targetEnt = null;
 				locomotion.navMeshAgent.speed = _wanderSpeed;
 			}
@@ -81,8 +83,11 @@ public class HostageAI : BaseAI
 		else
 		{
 			SetTargetEnt( tapEnt );
-			tapEnt.followers.Add( entity );
-			Game.gameplay.missions.OnFollowerAdded( entity );
+			if( _targetEnt == tapEnt )
+			{
+				tapEnt.followers.Add( entity );
+				Game.gameplay.missions.OnFollowerAdded( entity );
+			}
 		}
 	}
 

@@ -18,12 +18,12 @@ public class InfoPanel : MonoBehaviour
 		}
 
 		// Awake stores the on-screen position; Start then moves the panel off by _hideOffset.
-		_defaultPos = transform.position;
+		_defaultPos = transform.localPosition;
 	}
 
 	protected void Start()
 	{
-		transform.position = _defaultPos + _hideOffset;
+		transform.localPosition = _defaultPos + _hideOffset;
 		Hide();
 	}
 

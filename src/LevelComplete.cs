@@ -72,7 +72,7 @@ public class LevelComplete : MonoBehaviour
 		Game.stats.SaveStatsLocally(true);
 
 		// Resets to the start position captured in Awake before the tweens replay.
-		_slideInObj.transform.position = _slideInStartPos;
+		_slideInObj.transform.localPosition = _slideInStartPos;
 
 		UITweener[] tweens = gameObject.GetComponentsInChildren<UITweener>();
 		foreach (UITweener tween in tweens)

@@ -338,6 +338,7 @@ public class Stats : MonoBehaviour
             _persistentStats.SetMissionStats( upKey, -1, -1, -1, false );
             PlayerPrefs.SetInt( upKey + MissionStats.KEY_KILLS, -1 );
             PlayerPrefs.SetInt( upKey + MissionStats.KEY_BULLETS, -1 );
+            PlayerPrefs.SetInt( upKey + MissionStats.KEY_HEALTH, -1 );
         }
 
         if( _useServer && _serverStats != null )

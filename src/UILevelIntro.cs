@@ -40,7 +40,10 @@ public class UILevelIntro : MonoBehaviour
 
         gameObject.SetActive( false );
 
-        Game.gameplay._isIntroCancelRequested = true;
+        if( Game.gameplay != null )
+        {
+            Game.gameplay._isIntroCancelRequested = true;
+        }
         Game.hud.infoBox.Show( true, string.Empty );
 
         if( Game.gameplay != null && Game.gameplay._introDialog == null )

@@ -89,6 +89,7 @@ public class UserAI : BaseAI
 	{
 		if( entity.hero == null || !canHandleInput )
 		{
+			_isTouchDown = false;
 			Game.gameplay.tapEffect.SetLooping( false );
 			return;
 		}

@@ -253,7 +253,10 @@ public class VillainAI : BaseAI
 			if( _targetEnt != null && _targetEnt.hero != null )
 			{
 				if( _targetEnt.hero.isDead )
-					yield break;
+				{
+					_targetEnt = null;
+					break;
+				}
 
 				bestDistSqToTarget = MathUtil.DistanceSq_XZ(_targetEnt.position, position);
 

@@ -64,6 +64,7 @@ public class JobTests1 : GameTest
 	[Fact]
 	public void OnFootTheHeroWalksHoldsAndShoots()
 	{
+		Game.state.GetState<GameState_Running>()._tapEffectPrefab.AddComponent<ParticleCache>();	// a tap effect that carries its cache
 		PlayCity();
 		Entity hero = Hero, za = ZombieOf("GateA"), zb = ZombieOf("GateB");
 		LineRenderer line = Game.gameplay._bulletPath._lineRenderer;
@@ -83,6 +84,7 @@ public class JobTests1 : GameTest
 		Assert.Equal((1, 8), (Pending(InventoryType.KILLS), Pending(InventoryType.AMMO)));
 		Assert.InRange(line.GetPosition(0).z, 5.7f, 6.3f);
 		TapAt(new Vector3(-1.5f, 0, 1));
+		Assert.True(Game.gameplay.tapEffect.gameObject.activeSelf);
 		Do("wait 1");
 		Assert.InRange(hero.position.x, -1.8f, -1.2f);
 		Do("press 400 360", "wait 2", "release");
@@ -103,6 +105,7 @@ public class JobTests1 : GameTest
 		Do("release");
 		Assert.True(Bait(zb));
 		Assert.True(Until(() => hero.locomotion.isDead, 6));
+		Assert.True(Until(() => Villain(zb).targetEnt == null, 1));	// the dead hero is dropped
 		Assert.True(zb.zombie.isKiller);
 		Assert.True(Until(() => za.ai.currentAI is EatUser, 1));
 		Assert.True(Until(() => Active("HUD/GameOver"), 2));

@@ -62,11 +62,14 @@ public class JobTests2 : GameTest
 	[Fact]
 	public void ChopperTakesOffFliesFiresAndRunsOutOfFuel()
 	{
+		Game.state.GetState<GameState_Running>()._tapEffectPrefab.AddComponent<ParticleCache>();	// a tap effect that carries its cache
 		PlayUnlocked(3);
 		Entity chopper = Main;
 		Do("wait 1");
 		Assert.Equal(6, chopper.position.y, 2);	// took off
-		Do("press 640 600", "wait 1", "release");	// a finger held up the screen, ahead of it
+		Do("press 640 600", "wait 1");	// a finger held up the screen, ahead of it
+		Assert.True(Game.gameplay.tapEffect.gameObject.activeSelf);
+		Do("release");
 		Assert.True(chopper.position.z > 4);
 		Assert.InRange(Meter.value, 0.85f, 0.95f);
 		Assert.Equal(Meter.value, chopper.chopper.currentFuelPct);

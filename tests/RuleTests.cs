@@ -91,6 +91,35 @@ public class RuleTests : GameTest
 	static Entity Npc(AiType type, Vector3 at) => Built("Npc", g => { g.AddComponent<AiManager>()._aiType = type; g.AddComponent<Entity>(); }, at).GetComponent<Entity>();
 
 	[Fact]
+	public void SettingTheCurrentAiAgainKeepsItRunning()
+	{
+		PlayCity();
+		Entity zombie = ZombieOf("GateA");
+		zombie.ai.currentAI.StartWandering();
+		BaseAI wandering = zombie.ai.currentAI;
+		wandering.StartWandering();
+		Vector3 from = zombie.position;
+		Do("wait 6");
+		Assert.True(wandering.enabled && zombie.ai.currentAI == wandering);
+		Assert.NotEqual(from, zombie.position);
+	}
+
+	[Fact]
+	public void AHostageLeftBehindStopsFollowingAndWanders()
+	{
+		PlayCity();
+		Entity hostage = Get<Entity>("CITY/Hostage"), hero = Game.gameplay._mainEntity;
+		TapAt(hostage.position + Vector3.up);
+		Assert.Contains(hostage, hero.followers);
+		Do("press 400 360", "wait 30", "release");	// the hero walks faster than the hostage, out of its sight
+		Assert.True(hostage.hostage.hostageAI.targetEnt == null && !hostage.hostage._followLine.enabled);
+		Assert.DoesNotContain(hostage, hero.followers);
+		Vector3 from = hostage.position;
+		Do("wait 6");
+		Assert.NotEqual(from, hostage.position);
+	}
+
+	[Fact]
 	public void ClosestOfAiTypeIsTheNearestWithinRangeOnTheGround()
 	{
 		// Built on the map, where no frame runs their AI.

@@ -61,6 +61,7 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void LogError(object message) => Engine.log("Error: " + message);
+		public static bool isDebugBuild => false;	// the host plays a release build
 		public static void Break() { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
 	}
