@@ -89,7 +89,7 @@ public class AiManager : Module
 		System.Type t = typeof(T);
 		if( _ais.ContainsKey( t ) )
 		{
-			return Convert.ChangeType( _ais[t], t ) as T;
+			return _ais[t] as T;
 		}
 		return null;
 	}

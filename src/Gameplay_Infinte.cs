@@ -83,7 +83,7 @@ public class Gameplay_Infinte : Gameplay {
         // Parenting to the next layout lets both lerps work in its local space.
         hero.transform.parent = _nextLayoutRoot.transform;
         Vector3 heroStartPos = hero.transform.localPosition;
-        ((UnityEngine.Behaviour)hero.locomotion.navMeshAgent).enabled = false;
+        hero.locomotion.navMeshAgent.enabled = false;
         hero.locomotion.SetSpeed(0.2f);
         hero.transform.LookAt(_nextLayoutRoot.transform.position + Vector3.forward * -10.0f);
         
@@ -124,7 +124,7 @@ public class Gameplay_Infinte : Gameplay {
         
         gate.ResetGate();
 
-        ((UnityEngine.Behaviour)hero.locomotion.navMeshAgent).enabled = true;
+        hero.locomotion.navMeshAgent.enabled = true;
     }
 
     public override void OnEnter() {

@@ -85,7 +85,7 @@ public class MapMissionPanel : MonoBehaviour
 		{
 			int level = Game.stats.GetInventory(InventoryType.LEVEL);
 			// Scroll and clip offset move together in opposite directions to keep content visible.
-			float pos = (float)level * _missionPanelWidth;
+			float pos = level * _missionPanelWidth;
 			Vector3 localPos = scrollview.transform.localPosition;
 			localPos.x = -pos;
 			scrollview.transform.localPosition = localPos;

@@ -23,9 +23,9 @@ public class UITurnButton : MonoBehaviour
 
         UIRoot root = gameObject.GetComponentInParent<UIRoot>();
         float ratio = (float)root.activeHeight / (float)Screen.height;
-        float theWidth = Mathf.Ceil( (float)Screen.width * ratio );
+        float theWidth = Mathf.Ceil( Screen.width * ratio );
 
-        _boxCollider.size = new Vector3( theWidth, (float)root.activeHeight, 0f );
+        _boxCollider.size = new Vector3( theWidth, root.activeHeight, 0f );
     }
 
     public void OnPress( bool isDown )
