@@ -32,7 +32,7 @@ public class Car : Module
 	public List<Transform> _skidPos = new List<Transform>();
 	public GameObject _skidPrefab;
 	public Vector3 _tireRotation = new Vector3(0f, 0f, 20f);
-	public Vector2 _damageRange = new Vector3(0f, 0.15f);
+	public Vector2 _damageRange = new Vector2(0f, 0.15f);
 	public GameObject _wreckFx;
 	public GameObject _crashFx;
 	public GameObject _exhaustFx; // after 50% health, show this perpetually
@@ -129,7 +129,7 @@ public class Car : Module
 			}
 			
 			// skids
-			for( int i=eTire.BACK_L.GetHashCode(); i<=eTire.BACK_R.GetHashCode(); i++ )
+			for( int i=(int)eTire.BACK_L; i<=(int)eTire.BACK_R; i++ )
 			{
 				// An active skid marker shows a skid is already running on that tire, so each
 				// slide spawns one mark per tire.
@@ -189,9 +189,9 @@ public class Car : Module
 		}
 		
 		float angVel = entity.rigidbody.angularVelocity.y;
-		// Only the first two tires (the front ones) turn with the yaw rate.
-		_tires[0].localEulerAngles = _tireRotation * angVel;
-		_tires[1].localEulerAngles = _tireRotation * angVel;
+		// Only the front tires turn with the yaw rate.
+		_tires[(int)eTire.FRONT_L].localEulerAngles = _tireRotation * angVel;
+		_tires[(int)eTire.FRONT_R].localEulerAngles = _tireRotation * angVel;
 		
 		if( _steeringWheelCenter != null )
 		{
