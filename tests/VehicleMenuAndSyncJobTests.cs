@@ -7,7 +7,7 @@ using Xunit;
 
 // The jobs of driving, the chopper, the tank, the endless run, pausing, settings, progress kept over a restart,
 // server sync, the camera and the HUD's small parts, each played from the map through the host's input.
-public class JobTests2 : GameTest
+public class VehicleMenuAndSyncJobTests : GameTest
 {
 	static string Text(string path) => Get<UILabel>(path).text;
 

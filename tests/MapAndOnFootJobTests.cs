@@ -5,7 +5,7 @@ using Xunit;
 
 // The jobs of the boot to the map, starting a mission, on foot, zombies, hostages, talking, interactions,
 // winning, failing and the survival clock, one test each, played through the host from the map.
-public class JobTests1 : GameTest
+public class MapAndOnFootJobTests : GameTest
 {
 	const string Map = "HUD/FE/MapPanel/Missions/Mission";
 
